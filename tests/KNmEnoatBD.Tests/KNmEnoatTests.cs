@@ -20,20 +20,14 @@ namespace KNmEnoatBD.Tests
 
     public class KNmEnoatTests : IClassFixture<Servidor>
     {
-        private static KNmEnoat Conectar(string pUsuario, out int pRetVal, out object pDataOut, out string pError)
+        private static KNmEnoat Conectar(string pPuerto = Servidor.Puerto)
         {
             KNmEnoat mEnoat = new KNmEnoat();
-            mEnoat.Set_Appserver("localhost", Servidor.Puerto);
-            pRetVal = mEnoat.ProgramLogin(new object[] { pUsuario }, out pDataOut, out pError);
-            return mEnoat;
-        }
-
-        private static KNmEnoat Conectar()
-        {
-            int mRetVal;
             object mDataOut;
             string mError;
-            return Conectar("ana", out mRetVal, out mDataOut, out mError);
+            mEnoat.Set_Appserver("localhost", pPuerto);
+            mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError);
+            return mEnoat;
         }
 
         private static object[] Sql(KNmEnoat pEnoat, params object[] pDataIN)
@@ -47,17 +41,14 @@ namespace KNmEnoatBD.Tests
         [Fact]
         public void LoginDevuelveElUsuarioYRechazaElUsuarioVacio()
         {
-            int mRetVal;
-            object mDataOut;
-            string mError;
-            using (Conectar("ana", out mRetVal, out mDataOut, out mError))
+            using (KNmEnoat mEnoat = new KNmEnoat())
             {
-                Assert.Equal(0, mRetVal);
+                object mDataOut;
+                string mError;
+                mEnoat.Set_Appserver("localhost", Servidor.Puerto);
+                Assert.Equal(0, mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError));
                 Assert.Equal(new object[] { "ana" }, (object[])mDataOut);
-            }
-            using (Conectar("", out mRetVal, out mDataOut, out mError))
-            {
-                Assert.Equal(1, mRetVal);
+                Assert.Equal(1, mEnoat.ProgramLogin(new object[] { "" }, out mDataOut, out mError));
                 Assert.Contains("Usuario no válido", mError);
             }
         }
@@ -234,12 +225,8 @@ namespace KNmEnoatBD.Tests
         public void ReconectaEIniciaSesionDeNuevoTrasReiniciarElServidor()
         {
             ServiceHost mHost = KNmEnoatWCF.KNmEnoatWCF.Abrir(8742);
-            using (KNmEnoat mEnoat = new KNmEnoat())
+            using (KNmEnoat mEnoat = Conectar("8742"))
             {
-                object mDataOut;
-                string mError;
-                mEnoat.Set_Appserver("localhost", "8742");
-                mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError);
                 mHost.Close();
                 mHost = KNmEnoatWCF.KNmEnoatWCF.Abrir(8742);
                 Assert.Equal(new object[] { "1" }, Sql(mEnoat, "select 1"));
@@ -259,15 +246,14 @@ namespace KNmEnoatBD.Tests
         public void SinServidorElLoginDaCeroYElError()
         {
             ServiceHost mHost = KNmEnoatWCF.KNmEnoatWCF.Abrir(8743);
-            KNmEnoat mEnoat = new KNmEnoat();
-            object mDataOut;
-            string mError;
-            mEnoat.Set_Appserver("localhost", "8743");
-            mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError);
-            mHost.Close();
-            Assert.Equal(0, mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError));
-            Assert.NotEqual("", mError);
-            mEnoat.Dispose();
+            using (KNmEnoat mEnoat = Conectar("8743"))
+            {
+                object mDataOut;
+                string mError;
+                mHost.Close();
+                Assert.Equal(0, mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError));
+                Assert.NotEqual("", mError);
+            }
         }
     }
 }
