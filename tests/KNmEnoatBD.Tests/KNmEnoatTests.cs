@@ -243,7 +243,7 @@ namespace KNmEnoatBD.Tests
         }
 
         [Fact]
-        public void SinServidorElLoginDaCeroYElError()
+        public void SinServidorElLoginDaUnoYElError()
         {
             ServiceHost mHost = KNmEnoatWCF.KNmEnoatWCF.Abrir(8743);
             using (KNmEnoat mEnoat = Conectar("8743"))
@@ -251,7 +251,7 @@ namespace KNmEnoatBD.Tests
                 object mDataOut;
                 string mError;
                 mHost.Close();
-                Assert.Equal(0, mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError));
+                Assert.Equal(1, mEnoat.ProgramLogin(new object[] { "ana" }, out mDataOut, out mError));
                 Assert.NotEqual("", mError);
             }
         }
