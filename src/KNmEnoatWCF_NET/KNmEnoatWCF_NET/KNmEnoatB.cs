@@ -8,7 +8,7 @@ namespace KNmEnoatBD
     [Guid("058D2F69-9ECE-4AF6-928A-3B00889A2B0F"), ComVisible(true)]
     public interface IKNmEnoat
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pHost, string pPort);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -301,21 +301,21 @@ namespace KNmEnoatBD
 
         }
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pHost, string pPort)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKNmEnoatWCF>(valueA, valueB).Channel;
+            g_host = pHost;
+            g_port = pPort;
+            com = new ServiceWrapper<ServiceReference.IKNmEnoatWCF>(pHost, pPort).Channel;
         }
 
 
         void InicializaServer()
         {
             
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
