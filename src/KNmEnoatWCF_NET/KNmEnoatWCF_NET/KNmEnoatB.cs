@@ -342,10 +342,9 @@ namespace KNmEnoatBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_data_in1 = (object[])p_data_in;
                 object[] p_data_out1;
 
-                int mRetVal = com.ProgramLogin(p_data_in1, out  p_data_out1, out  p_txtError);
+                int mRetVal = com.ProgramLogin((object[])p_data_in, out  p_data_out1, out  p_txtError);
                 p_data_out = p_data_out1;
                 return mRetVal;
             }
@@ -494,9 +493,8 @@ namespace KNmEnoatBD
             try
             {
 
-                object[] pArrPrograma1 = (object[])pArrPrograma;
                 object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out  pDataOUT1);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out  pDataOUT1);
                 pDataOUT = pDataOUT1;
 
             }
@@ -526,9 +524,7 @@ namespace KNmEnoatBD
         {
             try
             {
-                object[] pDataIN1 = (object[])pDataIN;
-                int mRetVal = com.GenerarRMT(pDataIN1);
-                return mRetVal;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -558,8 +554,7 @@ namespace KNmEnoatBD
             try
             {
 
-                object[] pDataIN1 = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN1);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
             catch (FaultException e)
@@ -587,14 +582,12 @@ namespace KNmEnoatBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pDataIN1;
             object[] pDataOUT1;
             int mRetVal;
             try
             {
 
-                pDataIN1 = (object[])pDataIN;
-                mRetVal = com.EjecutarSQL(pDataIN1, out pDataOUT1, out  pStError);
+                mRetVal = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out  pStError);
                 pDataOUT = pDataOUT1;
                 return mRetVal;
             }
@@ -606,8 +599,7 @@ namespace KNmEnoatBD
             {
                 InicializaServer();
 
-                pDataIN1 = (object[])pDataIN;
-                mRetVal = com.EjecutarSQL(pDataIN1, out  pDataOUT1, out  pStError);
+                mRetVal = com.EjecutarSQL((object[])pDataIN, out  pDataOUT1, out  pStError);
                 pDataOUT = pDataOUT1;
                 return mRetVal;
 
@@ -616,8 +608,7 @@ namespace KNmEnoatBD
             {
 
                 InicializaServer();
-                pDataIN1 = (object[])pDataIN;
-                mRetVal = com.EjecutarSQL(pDataIN1, out  pDataOUT1, out  pStError);
+                mRetVal = com.EjecutarSQL((object[])pDataIN, out  pDataOUT1, out  pStError);
                 pDataOUT = pDataOUT1;
                 return mRetVal;
                  
