@@ -104,7 +104,7 @@ namespace KNmEnoatBD
             }
 
             object[] ParamsA;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 ParamsA = (object[])Params;
 
