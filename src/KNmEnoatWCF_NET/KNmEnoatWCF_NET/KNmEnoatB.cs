@@ -342,10 +342,10 @@ namespace KNmEnoatBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_data_out1;
+                object[] p_data_outA;
 
-                int mRetVal = com.ProgramLogin((object[])p_data_in, out  p_data_out1, out  p_txtError);
-                p_data_out = p_data_out1;
+                int mRetVal = com.ProgramLogin((object[])p_data_in, out  p_data_outA, out  p_txtError);
+                p_data_out = p_data_outA;
                 return mRetVal;
             }
             catch (FaultException e)
@@ -394,9 +394,9 @@ namespace KNmEnoatBD
             }
             try
             {
-                object[] pDataOUT1;
-                int mRetVal = com.Generic(pDataINA, out  pDataOUT1);
-                pDataOUT = pDataOUT1;
+                object[] pDataOUTA;
+                int mRetVal = com.Generic(pDataINA, out  pDataOUTA);
+                pDataOUT = pDataOUTA;
                 return mRetVal;
             }
             catch (FaultException e)
@@ -493,9 +493,9 @@ namespace KNmEnoatBD
             try
             {
 
-                object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out  pDataOUT1);
-                pDataOUT = pDataOUT1;
+                object[] pDataOUTA;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out  pDataOUTA);
+                pDataOUT = pDataOUTA;
 
             }
             catch (FaultException e)
@@ -582,13 +582,13 @@ namespace KNmEnoatBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pDataOUT1;
+            object[] pDataOUTA;
             int mRetVal;
             try
             {
 
-                mRetVal = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out  pStError);
-                pDataOUT = pDataOUT1;
+                mRetVal = com.EjecutarSQL((object[])pDataIN, out pDataOUTA, out  pStError);
+                pDataOUT = pDataOUTA;
                 return mRetVal;
             }
             catch (FaultException e)
@@ -599,8 +599,8 @@ namespace KNmEnoatBD
             {
                 InicializaServer();
 
-                mRetVal = com.EjecutarSQL((object[])pDataIN, out  pDataOUT1, out  pStError);
-                pDataOUT = pDataOUT1;
+                mRetVal = com.EjecutarSQL((object[])pDataIN, out  pDataOUTA, out  pStError);
+                pDataOUT = pDataOUTA;
                 return mRetVal;
 
             }
@@ -608,8 +608,8 @@ namespace KNmEnoatBD
             {
 
                 InicializaServer();
-                mRetVal = com.EjecutarSQL((object[])pDataIN, out  pDataOUT1, out  pStError);
-                pDataOUT = pDataOUT1;
+                mRetVal = com.EjecutarSQL((object[])pDataIN, out  pDataOUTA, out  pStError);
+                pDataOUT = pDataOUTA;
                 return mRetVal;
                  
 
